@@ -209,8 +209,12 @@ public class MainController : MonoBehaviour
 
     #region 按钮相关逻辑
     public void BeginRun() {
-        // historyList[0] is the starting pattern that BackToInit restores.
-        historyList.Add(getCurrentLives());
+        // historyList[0] is the starting pattern that BackToInit restores. It is recorded only
+        // once, so a resumed run does not seed history twice.
+        if (historyList.Count == 0)
+        {
+            historyList.Add(getCurrentLives());
+        }
         ifRun = true;
     }
     public void StopRun() {
@@ -238,7 +242,7 @@ public class MainController : MonoBehaviour
     {
         // The starting pattern is recorded only before the first step, so history is not seeded
         // twice.
-        if (currentStep == 0)
+        if (historyList.Count == 0)
         {
             historyList.Add(getCurrentLives());
         }
