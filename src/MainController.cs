@@ -402,19 +402,19 @@ public class MainController : MonoBehaviour
                     // Rows shorter than the declared width are padded with dead cells.
                     if (resultBoolList[i - initY].Count == 0 || resultBoolList[i - initY].Count <= j - initX)
                     {
-                        CellToggles[j + n * (i - 1)].isOn = false;
+                        CellToggles[j + n * i].isOn = false;
                     }
                     else {
                         if (resultBoolList[i - initY][j - initX])
                         {
-                            print("showTrue:" + (j + n * (i - 1)));
+                            print("showTrue:" + (j + n * i));
                             print(j + ", " + i);
-                            print(n * (i - 1));
-                            CellToggles[j + n * (i - 1)].isOn = true;
+                            print(n * i);
+                            CellToggles[j + n * i].isOn = true;
                         }
                         else
                         {
-                            CellToggles[j + n * (i - 1)].isOn = false;
+                            CellToggles[j + n * i].isOn = false;
                         }
                     }
             }
@@ -480,6 +480,13 @@ public class MainController : MonoBehaviour
         var b_num_flag_2 = str.IndexOf("o");
         var b_num = b_num_flag > 0 ? Convert.ToInt32(str.Substring(0, b_num_flag)) : 1;
         var o_num = b_num_flag_2 > b_num_flag + 1 ? Convert.ToInt32(str.Substring(b_num_flag + 1, b_num_flag_2 - b_num_flag - 1)) : 1;
+        // A dead run that ends the row has no 'o' after it: it adds no live cells, and a row count
+        // after its 'b' is read next.
+        if (b_num_flag_2 == -1)
+        {
+            o_num = 0;
+            b_num_flag_2 = b_num_flag;
+        }
 
         for (int i = 0; i < b_num; i++)
         {

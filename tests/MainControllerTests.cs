@@ -7,9 +7,9 @@ using Xunit;
 public class MainControllerTests
 {
     // The glider that ImportItem 2 loads, and its next three generations.
-    static readonly int[] Glider0 = At(35, 23, ".o.", "..o", "ooo");
-    static readonly int[] Glider1 = At(36, 23, "o.o", ".oo", ".o.");
-    static readonly int[] Glider2 = At(36, 23, "..o", "o.o", ".oo");
+    static readonly int[] Glider0 = At(36, 23, ".o.", "..o", "ooo");
+    static readonly int[] Glider1 = At(37, 23, "o.o", ".oo", ".o.");
+    static readonly int[] Glider2 = At(37, 23, "..o", "o.o", ".oo");
 
     /// <summary>The cell indices of the 'o's of a pattern whose top left cell is at row, column.</summary>
     static int[] At(int row, int column, params string[] pattern)
@@ -34,7 +34,7 @@ public class MainControllerTests
     [Fact]
     public void Awake_LoadsTheFifthPresetWhereRulePlacesIt()
     {
-        Assert.Equal(At(34, 23, "oo", ".oo", "", "", "ooo"), Live(new Scene()));
+        Assert.Equal(At(35, 23, "oo", ".oo", "", "", "ooo"), Live(new Scene()));
     }
 
     [Fact]
@@ -67,9 +67,11 @@ public class MainControllerTests
     }
 
     [Fact]
-    public void PreviousStep_AfterAResumedRunShowsTheGenerationBefore()
+    public void PreviousStep_AfterAStepOrAResumedRunShowsTheGenerationBefore()
     {
         var scene = Run(new Scene(), "ImportItem 2", "BeginRun", "tick 13", "StopRun", "BeginRun", "tick 26", "StopRun", "PreviousStep");
+        Assert.Equal(Glider2, Live(scene));
+        scene = Run(new Scene(), "ImportItem 2", "NextStep", "BeginRun", "tick 26", "StopRun", "PreviousStep");
         Assert.Equal(Glider2, Live(scene));
     }
 
@@ -118,7 +120,9 @@ public class MainControllerTests
     public void Rule_ReadsCountsRunsAndATrailingRowCount()
     {
         var scene = Run(new Scene(), "rule x = 5, y = 4, rule = B3/S232b3o$o2bo2$5o!");
-        Assert.Equal(At(34, 22, "..ooo", "o..o", "", "ooooo"), Live(scene));
+        Assert.Equal(At(35, 22, "..ooo", "o..o", "", "ooooo"), Live(scene));
+        // A row that ends in dead cells, then a row count.
+        Assert.Equal(At(36, 23, "o", "", "ooo"), Live(Run(scene, "rule x = 3, y = 3, rule = B3/S23o2b2$3o!")));
     }
 
     [Fact]
