@@ -354,7 +354,7 @@ public class MainController : MonoBehaviour
     List<List<bool>> rowBoolList = new List<List<bool>>();
     /// <summary>
     /// Parses a run-length pattern and centres it on the grid. Only the header text "B3/S23" is
-    /// located; la lands on its final '3', so the body starts right after it.
+    /// located; rule_end lands on its final '3', so the body starts right after it.
     /// </summary>
     public void rule(string str)
     {
@@ -364,7 +364,7 @@ public class MainController : MonoBehaviour
         int rule_s = str.IndexOf("=", y_s + 1);
         int divide1 = str.IndexOf(",");
         int divide2 = str.IndexOf(",", divide1 + 1);
-        int la = str.IndexOf("B3/S23") + 5;
+        int rule_end = str.IndexOf("B3/S23") + 5;
 
         print(x_s + ", " + y_s + ", " + rule_s + ", " + divide1 + ", " + divide2 + ", ");
         print(str.Substring(x_s + 1, divide1 - x_s -1));
@@ -372,7 +372,7 @@ public class MainController : MonoBehaviour
         int rule_x = Convert.ToInt32(str.Substring(x_s + 1, divide1 - x_s - 1).Replace(" ", "").Replace("\n", ""));
         int rule_y = Convert.ToInt32(str.Substring(y_s + 1, divide2 - y_s - 1).Replace(" ", "").Replace("\n", ""));
 
-        string subStr = str.Substring(la + 1).Replace(" ", "").Replace("\\n", "");
+        string subStr = str.Substring(rule_end + 1).Replace(" ", "").Replace("\\n", "");
         // The final character, the terminating '!', is dropped. '$' separates rows.
         var strArr = subStr.Substring(0, subStr.Length - 1).Split('$');
 
@@ -432,22 +432,22 @@ public class MainController : MonoBehaviour
         rowBoolList.Clear();
         rowBoolList.Add(new List<bool>());
 
-        int ke_num_flag = s.IndexOf("o");
+        int o_num_flag = s.IndexOf("o");
         int b_num_flag = s.IndexOf("b");
         // A segment that starts with a live run ("2o" or "o") is read here. A count with no
         // following letter means 1.
-        if (b_num_flag == -1 || b_num_flag > ke_num_flag)
+        if (b_num_flag == -1 || b_num_flag > o_num_flag)
         {
 
-            int ke_num = ke_num_flag == 0 ? 1 : Convert.ToInt32(s.Substring(0, ke_num_flag));
+            int o_num = o_num_flag == 0 ? 1 : Convert.ToInt32(s.Substring(0, o_num_flag));
 
-            for (int i = 0; i < ke_num; i++)
+            for (int i = 0; i < o_num; i++)
             {
                 rowBoolList[rowBoolList.Count - 1].Add(true);
             }
-            if (s.Length > ke_num_flag + 1)
+            if (s.Length > o_num_flag + 1)
             {
-                Resolve_b_o_structure(s.Substring(ke_num_flag + 1));
+                Resolve_b_o_structure(s.Substring(o_num_flag + 1));
             }
         }
         else
@@ -477,15 +477,15 @@ public class MainController : MonoBehaviour
             }
             return;
         }
-        var b_num_flag_2 = str.IndexOf("o");
+        var o_num_flag = str.IndexOf("o");
         var b_num = b_num_flag > 0 ? Convert.ToInt32(str.Substring(0, b_num_flag)) : 1;
-        var o_num = b_num_flag_2 > b_num_flag + 1 ? Convert.ToInt32(str.Substring(b_num_flag + 1, b_num_flag_2 - b_num_flag - 1)) : 1;
+        var o_num = o_num_flag > b_num_flag + 1 ? Convert.ToInt32(str.Substring(b_num_flag + 1, o_num_flag - b_num_flag - 1)) : 1;
         // A dead run that ends the row has no 'o' after it: it adds no live cells, and a row count
         // after its 'b' is read next.
-        if (b_num_flag_2 == -1)
+        if (o_num_flag == -1)
         {
             o_num = 0;
-            b_num_flag_2 = b_num_flag;
+            o_num_flag = b_num_flag;
         }
 
         for (int i = 0; i < b_num; i++)
@@ -496,9 +496,9 @@ public class MainController : MonoBehaviour
         {
             rowBoolList[rowBoolList.Count - 1].Add(true);
         }
-        if (str.Length > b_num_flag_2 + 1)
+        if (str.Length > o_num_flag + 1)
         {
-            Resolve_b_o_structure(str.Substring(b_num_flag_2 + 1));
+            Resolve_b_o_structure(str.Substring(o_num_flag + 1));
         }
     }
     #endregion
