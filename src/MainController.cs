@@ -84,9 +84,7 @@ public class MainController : MonoBehaviour
         List<bool> nextRoundList = new List<bool>();
         for (int i = 0; i < CellList.Count; i++)
         {
-            bool ifShow = FundamentalRule(i, livesOfAroud[i]);
-
-            nextRoundList.Add(ifShow);
+            nextRoundList.Add(FundamentalRule(i, livesOfAroud[i]));
         }
         // Once 10000 snapshots are stored, generations still advance but are no longer recorded,
         // and currentStep stops growing.
@@ -104,10 +102,8 @@ public class MainController : MonoBehaviour
         List<int> livesOfAroud = new List<int>();
         for (int i = 0; i < CellList.Count; i++)
         {
-            var indexes = GetCellIndexOfAround(i);
-
             int liveOfAroud = 0;
-            foreach (var arround in indexes)
+            foreach (var arround in GetCellIndexOfAround(i))
             {
                 if (CellToggles[arround].isOn) {
                     liveOfAroud++;
@@ -162,7 +158,7 @@ public class MainController : MonoBehaviour
         else
         {
             // 左下角
-            if (i == n * (m - 1) + 0)
+            if (i == n * (m - 1))
             {
                 return new int[] { i - n, i - n + 1, i + 1 };
                
@@ -305,10 +301,9 @@ public class MainController : MonoBehaviour
 
     public Text SpeedText;
     public void SpeedUp() { 
-        var sp = SpeedText.text;
         // Speed cycles through 1, 4 and 20, and the label text is the source of truth. Any other
         // label value changes nothing.
-        switch (Convert.ToInt32(sp)) { 
+        switch (Convert.ToInt32(SpeedText.text)) { 
             case 1:
                 SpeedText.text = "4";
                 speed = 4;
@@ -321,8 +316,7 @@ public class MainController : MonoBehaviour
     }
     public void SpeedDown()
     {
-        var sp = SpeedText.text;
-        switch (Convert.ToInt32(sp))
+        switch (Convert.ToInt32(SpeedText.text))
         {
             case 4:
                 SpeedText.text = "1";
